@@ -1,0 +1,21 @@
+namespace Velrovik.XmlRpc
+{
+    /// <summary>
+    /// Values are explicit, and dtNone = 0 is the default for an unset field.
+    /// </summary>
+    public enum xrDataType
+    {
+        dtNone = 0,
+        dtName = 1,
+        dtValue = 2,
+        dtFloat = 3,
+        dtInteger = 4,
+        dtString = 5,
+        dtBoolean = 6,
+        dtDateTime = 7,
+        dtBase64 = 8,
+        dtStruct = 9,
+        dtArray = 10,
+        dtError = 11
+    }
+}
