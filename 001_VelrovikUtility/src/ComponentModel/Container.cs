@@ -403,7 +403,7 @@ namespace Velrovik.Utility.ComponentModel
                     xinfo =
                         new XElement("MefCatalog",
                             new XAttribute("internalguid", ident),
-                            new XAttribute("created", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")),
+                            new XAttribute("created", System.DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss")),
                             getXmlInfoFromAggregateCatalog(maincatalog),
                             new XElement("Parts",
                                         new XAttribute("count", maincatalog.Parts.Count()),

@@ -5,6 +5,11 @@ using Velrovik.Utility;
 
 namespace OnlineLizenzRegistrierung
 {
+    /// <summary>
+    /// Each call opens its own DataService with the stored connection settings; all methods
+    /// report failure (false or a negative cDataServiceError code) and fill message instead of
+    /// throwing.
+    /// </summary>
     public class Call_QMService
     {
         protected string Host = "";
@@ -20,6 +25,10 @@ namespace OnlineLizenzRegistrierung
             UserPW = aUserPW;
         }
 
+        /// <summary>
+        /// EntitlementID and CustomerRef are overwritten only on full success; on any failure they
+        /// keep the caller's values.
+        /// </summary>
         public Boolean SSC_Licensing_EMSRegister(string eid_new, string eid_old, string fingerprintB64, string ClientMachineName, string ClientUserName, ref string EntitlementID, ref string CustomerRef, out string message, out string messageId)
         {
             message = "";
@@ -39,6 +48,8 @@ namespace OnlineLizenzRegistrierung
                 XDocument xdoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new XElement("ServiceContent", new XElement("RequestData", new XElement("New_Entitlement", eid_new), new XElement("Old_Entitlement", eid_old), new XElement("FingerprintValueB64", fingerprintB64), new XElement("ClientMachineName", ClientMachineName), new XElement("ClientUserName", ClientUserName))));
                 XDocument resppon = null;
                 string retfalg = "";
+                // A non-empty return string means the request failed; resppon is valid only when
+                // it is empty.
                 retfalg = dh.Ausfuehren("SSC_Licensing.EMS_Register", xdoc.ToString(), ref  resppon);
                 if (!string.IsNullOrEmpty(retfalg))
                 {
@@ -64,6 +75,9 @@ namespace OnlineLizenzRegistrierung
                     return false;
                 }
 
+                // Any Status other than "0" is a service-side failure; a missing Status, Message
+                // or MessageId attribute throws NullReferenceException, which the catch turns into
+                // ex.Message.
                 if (rresult.Attribute("Status").Value != "0")
                 {
                     message = rresult.Attribute("Message").Value;
@@ -78,6 +92,8 @@ namespace OnlineLizenzRegistrierung
                     return false;
                 }
 
+                // Missing CustomerRefId or Entitlement elements throw here and are reported
+                // through the catch, after the status check has already passed.
                 CustomerRef = rresponseData.Element("CustomerRefId").Value;
                 EntitlementID = rresponseData.Element("Entitlement").Value;
 
@@ -114,6 +130,7 @@ namespace OnlineLizenzRegistrierung
 
                 XDocument xdoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new XElement("ServiceContent", new XElement("RequestData", new XElement("Lizenzkey", lic_key), new XElement("Client_ExtRef", client_guid), new XElement("Client_MachineName", ClientMachineName), new XElement("Client_UserName", ClientUserName))));
                 XDocument resppon = null;
+                // res is reused to hold the request error, overwriting the initialization result.
                 res = dh.Ausfuehren("Licensing.RegisterClient", xdoc.ToString(), ref resppon);
                 if (!string.IsNullOrEmpty(res))
                 {
@@ -146,6 +163,8 @@ namespace OnlineLizenzRegistrierung
                     return cDataServiceError_Status;
                 }
 
+                // ResponseData must be present even though nothing is read from it; its absence is
+                // reported as failure.
                 XElement rresponseData = rserviceContent.Element("ResponseData");
                 if (rresponseData == null)
                 {
@@ -227,6 +246,8 @@ namespace OnlineLizenzRegistrierung
                 }
 
                 string b64 = rlicenseSet.Value;
+                // Whitespace is stripped so that line-wrapped base64 from the XML comes back as
+                // one continuous string.
                 LicenseSet_b64 = UtilityHelper.WithoutWhitespaces(b64);
 
             }

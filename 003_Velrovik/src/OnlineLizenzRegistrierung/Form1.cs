@@ -39,7 +39,7 @@ namespace OnlineLizenzRegistrierung
             Application.DoEvents();
 
             string rMsg;
-            if (LicCli.RegisterClient(txtEntitlementID.Text, out rMsg))
+            if (LicCli.RegisterClient(txtEntitlementID.Text, out int rCode, out rMsg))
             {
                 // The INI file is written only after a successful registration, and it stores the
                 // key exactly as typed.

@@ -1,148 +1,155 @@
 using System;
+using System.Diagnostics;
 using System.Text;
 using System.Xml.Linq;
-using System.IO;
-using Velrovik.QM;
-using OnlineLizenzRegistrierung;
-using Velrovik.QM.Client;
-using Velrovik.XmlRpc;
-using System.Diagnostics;
-using Velrovik.Utility;
-using System.Threading.Tasks;
 
+
+using Velrovik.XmlRpc;
+
+[assembly: CLSCompliant(true)]
 namespace Velrovik.QM
 {
+    /// <summary>
+    /// Wraps one XML-RPC endpoint: GetToken must succeed first, since CreateJob and GetJobResult
+    /// send the stored token with every request.
+    /// </summary>
     public class QueueManager
     {
-        int _RequestTimeout;
-        private string _Address = "203.0.113.10";
-        private int _Port = 9077;
-        private string _Username = "<USERNAME>";
-        private string _Password = "<PASSWORD>";
-        private string _Token;
-        private System.Diagnostics.Stopwatch stopwatch;
-
-        private bool _IsVersion1; // beim alten Server auf true setzten !!
-
         public QueueManager()
         {
             stopwatch = new Stopwatch();
         }
-
+        /// <summary>
+        /// Port is parsed with Convert.ToInt16, so a non-numeric value or one above 32767 throws
+        /// here rather than at connect time.
+        /// </summary>
         public QueueManager(string Address, string Port, string Username, string Password)
         {
             _Address = Address;
-            _Port = Convert.ToInt16(Port);
+            _Port = System.Convert.ToInt16(Port);
             _Username = Username;
             _Password = Password;
-            _RequestTimeout = 0;
-
             stopwatch = new Stopwatch();
         }
 
-        public Boolean IsVersion1
+        private string _Token;
+        private int _RequestTimeout;
+        private Stopwatch stopwatch;
+        private bool _IsVersion1;
+        public bool IsVersion1
         {
             get { return _IsVersion1; }
             set { _IsVersion1 = value; }
         }
-
-
         public bool HasToken
         {
             get { return (_Token != null); }
         }
-
+        /// <summary>
+        /// Milliseconds handed to each XmlRpcClient; 0 keeps the web request's default.
+        /// </summary>
         public int RequestTimeout
         {
             get { return _RequestTimeout; }
             set { _RequestTimeout = value; }
         }
-
-
-        public Task<ResultGetToken> GetToken()
+        public System.Threading.Tasks.Task<ResultGetToken> GetToken()
         {
+            // The token is cleared before the call, so HasToken stays false while the request is
+            // in flight and also after a failed sign-in.
             _Token = null;
-            var tcs = new TaskCompletionSource<ResultGetToken>();
+            System.Threading.Tasks.TaskCompletionSource<ResultGetToken> tcs =
+                new System.Threading.Tasks.TaskCompletionSource<ResultGetToken>();
+            xrRequest req = new xrRequest();
+            req.MethodName = "GetToken";
+            req.Parameter.AddItem(_Username);
+            req.Parameter.AddItem(_Password);
 
-            var xrRequest = new xrRequest();
-            xrRequest.MethodName = "GetToken";
-            xrRequest.Parameter.AddItem(_Username);
-            xrRequest.Parameter.AddItem(_Password);
-
-            var client = new XmlRpcClient(_Address, _Port);
-            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
-            client.Execute(xrRequest, delegate (xrResponse response)
-           {
-               var result = new ResultGetToken();
-
-               if (!response.IsError)
-               {
-                   result.IsError = false;
-                   _Token = response.Parameter.GetItem(0).AsString;
-               }
-               else
-               {
-                   result.IsError = true;
-                   result.ErrorCode = response.ErrorCode;
-                   result.ErrorMsg = response.ErrorMsg;
-               }
-
-               tcs.SetResult(result);
-           }
-            );
-
+            var _Client = new XmlRpcClient(_Address, _Port);
+            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
+            _Client.Execute(req,
+                    response =>
+                    {
+                        ResultGetToken result = new ResultGetToken();
+                        if (!response.IsError)
+                        {
+                            result.IsError = false;
+                            // Only the first response parameter is read as the token; any further
+                            // parameters are ignored.
+                            _Token = response.Parameter.GetItem(0).AsString;
+                        }
+                        else
+                        {
+                            result.IsError = true;
+                            result.ErrorCode = response.ErrorCode;
+                            result.ErrorMsg = response.ErrorMsg;
+                        }
+                        // The task completes only through this callback; if Execute never calls
+                        // back, awaiting the task never finishes.
+                        tcs.SetResult( result );
+                    }
+                );
             return tcs.Task;
         }
-
         public void Execute(string aMethodname, XDocument aParameter, ExecuteCallback aCallback)
         {
-            CreateJob(aMethodname, Encoding.UTF8.GetBytes(aParameter.ToString()), delegate (ResultCreateJob result)
-            {
-                if (result.IsError)
+            //erzeugt einen neuen Auftrag
+            CreateJob(aMethodname, Encoding.UTF8.GetBytes(aParameter.ToString()), 
+                ( result ) =>
                 {
-                    var res1 = new ResultExecute();
-                    res1.IsError = true;
-                    res1.ErrorCode = result.ErrorCode;
-                    res1.ErrorMsg = result.ErrorMsg;
-                    aCallback(res1);
-                }
-                else if (result.DataFlag == 0 && result.Data != null)
-                {
-                    var res2 = new ResultExecute();
-                    res2.IsError = false;
-
-                    using (Stream stream = new MemoryStream(result.Data as byte[]))
+                    if (result.IsError)
                     {
-                        xrResponseDeserializer deserializer = new xrResponseDeserializer();
-
-                        xrResponse response = deserializer.Deserialize(stream, Encoding.GetEncoding("UTF-8"));
-
-                        byte[] byts = response.Parameter.GetItem(0).AsByteArray;
-
-                        res2.Data = XDocument.Load(new StringReader(Encoding.UTF8.GetString(byts, 0, byts.Length)));
+                        ResultExecute exec_result = new ResultExecute();
+                        exec_result.IsError = true;
+                        exec_result.ErrorCode = result.ErrorCode;
+                        exec_result.ErrorMsg = result.ErrorMsg;
+                        aCallback(exec_result);
+                        return;
                     }
+                    // DataFlag 0 with data present means the result came back inline with the job,
+                    // so no polling is needed; the payload is itself a serialized XML-RPC response
+                    // whose first parameter holds the UTF-8 XML bytes.
+                    if (result.DataFlag == 0 && result.Data != null)
+                    {
+                        ResultExecute exec_result = new ResultExecute();
+                        exec_result.IsError = false;
+                        using (System.IO.Stream ms = new System.IO.MemoryStream(result.Data))
+                        {
+                            xrResponseDeserializer _ResponseDeserializer = new xrResponseDeserializer();
+                            xrResponse _RawResponse = _ResponseDeserializer.Deserialize(ms, System.Text.Encoding.GetEncoding("UTF-8"));
+                            byte[] response = _RawResponse.Parameter.GetItem(0).AsByteArray;
+                            exec_result.Data = XDocument.Load(
+                                new System.IO.StringReader(System.Text.Encoding.UTF8.GetString(response, 0, response.Length)));
 
-                    aCallback(res2);
-                }
-                else
-                {
-                    // Warten auf das Ergebnis... 
+                        }
+                        aCallback(exec_result);
+                        return;
+                    }
+                    // Any other combination, such as a ticket only, falls through to polling on
+                    // the ticket.
                     EndExecute(result.Ticket, aCallback);
+                    return;
                 }
-            }
             );
         }
-
+        /// <summary>
+        /// Blocks the calling thread until GetJobResult reports a result or a non-700 error; the
+        /// shared flags are written from the response callback.
+        /// </summary>
         private void EndExecute(string aTicket, ExecuteCallback aCallback)
         {
             GetJobResultCallback callback = null;
 
+            // The stopwatch is a field, so two overlapping EndExecute calls on one instance share
+            // and restart the same timer.
             stopwatch.Restart();
             bool done = false;
             bool retry = true;
-
+            // pollen bis das Ergebnis am bereit liegt
             while (!done)
             {
+                // Elapsed.Seconds is the seconds component, not the total, so it wraps after each
+                // minute; for example at 1:02 it reads 2 and the wait drops back to 500 ms.
                 if (stopwatch.Elapsed.Seconds >= 1 && stopwatch.Elapsed.Seconds < 2)
                 {
                     System.Threading.Thread.Sleep(300);
@@ -155,142 +162,149 @@ namespace Velrovik.QM
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
-
-                //  Lesen  
+                // A new request goes out only after the previous callback set retry again, so at
+                // most one GetJobResult is outstanding at a time.
                 if (retry)
                 {
                     retry = false;
+                    var ec = aTicket;
 
+                    // The callback is built once and reused for every poll; it captures done and
+                    // retry by reference.
                     if (callback == null)
                     {
-                        callback = delegate (ResultGetJobResult result)
+                        callback = (result) =>
                         {
-                            var res = new ResultExecute();
+                            ResultExecute exec_result = new ResultExecute();
                             if (result.IsError)
                             {
-                                res.IsError = true;
-                                res.ErrorCode = result.ErrorCode;
-                                res.ErrorMsg = result.ErrorMsg;
-
-                                if (res.ErrorCode == 700)
-                                {
+                                exec_result.IsError = true;
+                                exec_result.ErrorCode = result.ErrorCode;
+                                exec_result.ErrorMsg = result.ErrorMsg;
+                                // Error 700 is treated as not ready yet and triggers another poll;
+                                // any other error ends the loop and is reported.
+                                if (exec_result.ErrorCode == 700)
                                     retry = true;
-                                }
                                 else
-                                {
                                     done = true;
-                                }
                             }
                             else
                             {
-                                res.IsError = false;
-                                res.Data = XDocument.Load(new StringReader(Encoding.UTF8.GetString(result.Data, 0, result.Data.Length)));
+                                exec_result.IsError = false;
+                                exec_result.Data = XDocument.Load(
+                                    new System.IO.StringReader(System.Text.Encoding.UTF8.GetString(result.Data, 0, result.Data.Length)));
                                 done = true;
                             }
-
                             if (done)
                             {
+                                // aCallback runs once, only when done is set, so the caller never
+                                // sees the intermediate 700 results.
                                 stopwatch.Stop();
-                                aCallback(res);
+                                aCallback(exec_result);
                             }
                         };
                     }
-
-                    GetJobResult(aTicket, callback);
+                    GetJobResult(ec, callback);
                 }
             }
         }
-
-
-        public void CreateJob(string aMethodname, byte[] aParameter, CreateJobCallback aCallback)
+        /// <summary>
+        ///  Erzeugt einen neuen Auftrag mit dem spez. Namen von MethodName und den spez.Parameters *
+        /// </summary>
+        public void CreateJob (string aMethodname, byte[] aParameter, CreateJobCallback aCallback)
         {
-            var xrRequest = new xrRequest();
-            xrRequest.MethodName = aMethodname;
-
-            var xrSecurityInfo = new xrStruct();
-            xrSecurityInfo.AddItem("Token", _Token);
-
-            if (_IsVersion1) // zufügen, um alte Serverversionen weiterhin bedienen zu können
+            xrRequest req = new xrRequest();
+            req.MethodName = aMethodname;
+            var options = new xrStruct();
+            // The token is sent as is; if GetToken has not succeeded it is null.
+            options.AddItem("Token", _Token);
+            if (_IsVersion1)
             {
-                xrSecurityInfo.AddItem("Version", "1");
+                options.AddItem("Version", "1");
             }
+            req.Parameter.AddItem(options);
+            req.Parameter.AddItem(aParameter);
 
-            xrRequest.Parameter.AddItem(xrSecurityInfo);
-            xrRequest.Parameter.AddItem(aParameter);
 
-            var client = new XmlRpcClient(_Address, _Port);
-            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
-            client.Execute(xrRequest, delegate (xrResponse response)
-           {
-               var result = new ResultCreateJob();
-
-               if (response.IsError)
-               {
-                   result.IsError = true;
-                   result.ErrorCode = response.ErrorCode;
-                   result.ErrorMsg = response.ErrorMsg;
-               }
-               else
-               {
-                   result.IsError = false;
-
-                   if (response.Parameter.Count == 1)
-                   {
-                       result.Ticket = response.Parameter.GetItem(0).AsString;
-                   }
-                   else if (response.Parameter.Count == 2)
-                   {
-                       result.Ticket = response.Parameter.GetItem(0).AsString;
-                       result.DataFlag = response.Parameter.GetItem(1).AsInteger;
-                   }
-                   else if (response.Parameter.Count == 3)
-                   {
-                       result.Ticket = response.Parameter.GetItem(0).AsString;
-                       result.DataFlag = response.Parameter.GetItem(1).AsInteger;
-                       result.Data = response.Parameter.GetItem(2).AsByteArray;
-                   }
-               }
-
-               aCallback(result);
-           }
-            );
+            var _Client = new XmlRpcClient (_Address, _Port );
+            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
+            _Client.Execute(req, 
+                    response => 
+                    {
+                        var result = new ResultCreateJob();
+                        if (response.IsError)
+                        {
+                            result.IsError = true;
+                            result.ErrorCode = response.ErrorCode;
+                            result.ErrorMsg = response.ErrorMsg;
+                        }
+                        else
+                        {
+                            result.IsError = false;
+                            // The response may carry one, two or three parameters; any missing
+                            // values keep their defaults, so DataFlag is 0 and Data is null.
+                            if (response.Parameter.Count == 1)
+                            {
+                                result.Ticket = response.Parameter.GetItem(0).AsString;
+                            }
+                            else if (response.Parameter.Count == 2)
+                            {
+                                result.Ticket = response.Parameter.GetItem(0).AsString;
+                                result.DataFlag = response.Parameter.GetItem(1).AsInteger;
+                            }
+                            else if (response.Parameter.Count == 3)
+                            {
+                                result.Ticket = response.Parameter.GetItem(0).AsString;
+                                result.DataFlag = response.Parameter.GetItem(1).AsInteger;
+                                result.Data = response.Parameter.GetItem(2).AsByteArray;
+                            }
+                        }
+                        aCallback(result);
+                        return; 
+                    }
+                );
         }
 
         public void GetJobResult(string aTicket, GetJobResultCallback aCallback)
         {
-            var xrRequest = new xrRequest();
-            xrRequest.MethodName = "GetJobResult";
-
-            var xrSecurityInfo = new xrStruct();
-            xrSecurityInfo.AddItem("Token", _Token);
-
-            var xrParameters = new xrStruct();
-            xrParameters.AddItem("Ticket", aTicket);
-
-            xrRequest.Parameter.AddItem(xrSecurityInfo);
-            xrRequest.Parameter.AddItem(xrParameters);
-
-            var client = new XmlRpcClient(_Address, _Port);
-            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
-            client.Execute(xrRequest, delegate (xrResponse response)
-           {
-               var result = new ResultGetJobResult();
-
-               if (response.IsError)
-               {
-                   result.IsError = true;
-                   result.ErrorCode = response.ErrorCode;
-                   result.ErrorMsg = response.ErrorMsg;
-               }
-               else
-               {
-                   result.IsError = false;
-                   result.Data = response.Parameter.GetItem(0).AsByteArray;
-               }
-
-               aCallback(result);
-           }
-            );
+            xrRequest req = new xrRequest();
+            req.MethodName = "GetJobResult";
+            var options = new xrStruct();
+            options.AddItem("Token", _Token);
+            var parms = new xrStruct();
+            parms.AddItem("Ticket", aTicket);
+            req.Parameter.AddItem(options);
+            req.Parameter.AddItem(parms);
+            var _Client = new XmlRpcClient (_Address, _Port );
+            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
+            _Client.Execute(req, 
+                    response => 
+                    {
+                        var result = new ResultGetJobResult();
+                        if (response.IsError)
+                        {
+                            result.IsError = true;
+                            result.ErrorCode = response.ErrorCode;
+                            result.ErrorMsg = response.ErrorMsg;
+                        }
+                        else
+                        {
+                            result.IsError = false;
+                            // The first parameter is taken as the raw UTF-8 bytes of the result
+                            // XML; EndExecute decodes it.
+                            result.Data = response.Parameter.GetItem(0).AsByteArray;
+                        }
+                        aCallback(result);
+                        return; 
+                    }
+                );
         }
+
+        private string _Address = "203.0.113.10";
+        private int _Port = 9077;
+        private string _Username = "YOUR_USERNAME";
+        private string _Password = "YOUR_PASSWORD";
+
+
     }
 }

@@ -1,5 +1,3 @@
-using Velrovik.QM.Common;
-
 namespace Velrovik.QM
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using Velrovik.XmlRpc;
-using Velrovik.QM.Common;
 
 namespace Velrovik.QM
 {

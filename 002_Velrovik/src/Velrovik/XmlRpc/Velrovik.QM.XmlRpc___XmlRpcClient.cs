@@ -5,8 +5,6 @@ using System.Net;
 
 namespace Velrovik.XmlRpc
 {
-   public delegate void ExecuteCallback(xrResponse aResponse);
-
    public class XmlRpcClient
    {
       private string _Address;

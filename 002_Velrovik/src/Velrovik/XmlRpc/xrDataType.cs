@@ -1,7 +1,8 @@
 namespace Velrovik.XmlRpc
 {
     /// <summary>
-    /// Values are explicit, and dtNone = 0 is the default for an unset field.
+    /// Tags for XML-RPC value kinds. Values are explicit, dtNone = 0 is the default for an unset
+    /// field, and dtError marks a fault rather than data.
     /// </summary>
     public enum xrDataType
     {
