@@ -2,6 +2,7 @@ namespace ESLInftDLL
 {
     using System;
     using System.Xml.Linq;
+    using EDIUtils;
     using OnlineLizenzRegistrierung;
 
     /// <summary>
@@ -54,6 +55,7 @@ namespace ESLInftDLL
                 }
 
 
+                IniReadInputs();
                 XDocument xResult;
                 int errorcode = 0;
                 string errormessage;
@@ -96,6 +98,19 @@ namespace ESLInftDLL
         private static string QM_Port = "8080";
         private static string QM_User = "FVBS";
         private static string QM_UPwd = "<QM_PASSWORD>";
+
+        /// <summary>
+        /// Reads the licence server from OL_Data.ini in the working folder, as the registration
+        /// program does; a missing or empty Host or Port keeps the value already set.
+        /// </summary>
+        private static void IniReadInputs()
+        {
+            IniFile iFile = new IniFile("OL_Data.ini");
+            string AValue = iFile.Read("Host", "QM");
+            if (!String.IsNullOrEmpty(AValue)) QM_Host = AValue;
+            AValue = iFile.Read("Port", "QM");
+            if (!String.IsNullOrEmpty(AValue)) QM_Port = AValue;
+        }
 
         private static string Return_Error_XmlStr(int code, string message)
         {
