@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
 using Velrovik.Utility.Compression;
 using Xunit;
 
@@ -35,6 +38,36 @@ namespace Velrovik.Tests
                 Assert.True(Directory.Exists(Path.Combine(target, "empty")));
                 foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
                     Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(target + file.Substring(source.Length)));
+            }
+        }
+
+        [Fact]
+        public void EntryLeadingOutsideTheOutputFolder_IsSkippedAndReported_RestIsExtracted()
+        {
+            using (var temp = new TempFolder())
+            {
+                var zipFile = temp.Combine("evil.zip");
+                using (var zip = new ZipOutputStream(File.Create(zipFile)))
+                {
+                    zip.NameTransform = null;
+                    foreach (var name in new[] { "../evil.txt", "good.txt" })
+                    {
+                        zip.PutNextEntry(new ZipEntry(name));
+                        var data = Encoding.UTF8.GetBytes(name);
+                        zip.Write(data, 0, data.Length);
+                    }
+                }
+
+                var messages = new List<string>();
+                using (var unzipper = new SharpUnZipHelper(zipFile))
+                {
+                    unzipper.ZipMessage += (s, e) => messages.Add(e.Message);
+                    Assert.True(unzipper.UnZipFiles(temp.Combine("out")));
+                }
+
+                Assert.False(File.Exists(temp.Combine("evil.txt")));
+                Assert.Equal("good.txt", File.ReadAllText(temp.Combine("out", "good.txt")));
+                Assert.Contains(messages, m => m.StartsWith("Skipping entry <../evil.txt>"));
             }
         }
 

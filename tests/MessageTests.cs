@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Velrovik.Utility.Logging;
 using Xunit;
 
@@ -49,6 +50,46 @@ namespace Velrovik.Tests
                 Assert.Contains("<html", html);
                 foreach (var text in new[] { "erster Fehler", "ein Hinweis", "eine Warnung", "Debug-Zeile", "einfach", "Teil A", "Error", "Warning" })
                     Assert.Contains(text, html);
+            }
+        }
+
+        [Fact]
+        public void HasCategory_AndLoggerCategoryMapping()
+        {
+            var message = new Message();
+            Assert.False(message.HasErrors || message.HasWarnings || message.HasHints || message.HasSimples || message.HasDebugs);
+
+            message.Log("Ausnahme", LoggerCategory.Exception);
+            message.Log("Info", "Teil", LoggerCategory.Info);
+            message.Log("Warnung", LoggerCategory.Warn);
+            message.Log("Ohne Kategorie");
+            Assert.True(message.HasErrors && message.HasHints && message.HasWarnings && message.HasDebugs);
+            Assert.False(message.HasSimples);
+            Assert.Contains("Ausnahme", message.CommonErrorText());
+            Assert.Contains("Info", message.CommonHintText());
+            Assert.Contains("Warnung", message.CommonWarningText());
+            Assert.Contains("Ohne Kategorie", message.CommonDebugText());
+        }
+
+        [Fact]
+        public void Merge_Appends_AndLoadReplaces()
+        {
+            var first = new Message();
+            first.AddError("eins");
+            var second = new Message();
+            second.AddHint("zwei");
+
+            first.Merge(second);
+            Assert.Equal(2, first.XML.Elements().Count());
+            Assert.True(first.HasErrors && first.HasHints);
+            Assert.True(second.HasHints && !second.HasErrors);
+
+            using (var temp = new TempFolder())
+            {
+                second.Save(temp.Combine("zwei.xml"));
+                first.Load(temp.Combine("zwei.xml"));
+                Assert.Equal(second.CommonReport(), first.CommonReport());
+                Assert.False(first.HasErrors);
             }
         }
     }

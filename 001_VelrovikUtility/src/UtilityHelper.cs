@@ -1226,8 +1226,8 @@ namespace Velrovik.Utility
         {
             if (base64String == null) return false;
 
-            // remove white spaces
-            base64String = base64String.Trim();
+            // remove white spaces, such as the line breaks of Base64FormattingOptions.InsertLineBreaks
+            base64String = StringWithoutWhitespaces(base64String);
 
             // The length must be a multiple of 4. The padding allowed at the end is '=' characters
             // only, for example "QUJD" or "QUI=".
