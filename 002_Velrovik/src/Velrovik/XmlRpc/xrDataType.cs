@@ -1,8 +1,9 @@
 namespace Velrovik.XmlRpc
 {
     /// <summary>
-    /// Tags for XML-RPC value kinds. Values are explicit, dtNone = 0 is the default for an unset
-    /// field, and dtError marks a fault rather than data.
+    /// Tags for XML-RPC value kinds; dtError marks a fault rather than data, and dtNone is the
+    /// unset default.
+    /// Values are explicit, and dtNone = 0 is the default for an unset field.
     /// </summary>
     public enum xrDataType
     {
