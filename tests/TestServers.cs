@@ -9,8 +9,7 @@ using Velrovik.XmlRpc;
 namespace Velrovik.Tests
 {
     /// <summary>
-    /// Servers on 127.0.0.1 for the tests, at free ports below 32768 (QueueManager reads the port
-    /// as a short).
+    /// Servers on 127.0.0.1 for the tests, at free ports above 32767.
     /// </summary>
     public static class TestServers
     {
@@ -73,7 +72,7 @@ namespace Velrovik.Tests
         {
             for (int attempt = 0; ; attempt++)
             {
-                lock (random) port = random.Next(20000, 32000);
+                lock (random) port = random.Next(40000, 60000);
                 try { return start(port); }
                 catch (Exception) when (attempt < 50) { }
             }

@@ -23,6 +23,7 @@ namespace Velrovik.Tests
         {
             Assert.Equal(new DateTime(2024, 3, 31), UtilityHelper.EasterSundayDate(2024));
             Assert.Equal(new DateTime(2025, 4, 20), UtilityHelper.EasterSundayDate(new DateTime(2025, 8, 1)));
+            Assert.Equal(new DateTime(1666, 4, 25), UtilityHelper.EasterSundayDate(1666));
 
             var may = new DateTime(2024, 5, 17);
             Assert.Equal(2, UtilityHelper.GetQuarterName(may));
@@ -52,6 +53,7 @@ namespace Velrovik.Tests
             Assert.True(UtilityHelper.IsBase64String(Convert.ToBase64String(new byte[100], Base64FormattingOptions.InsertLineBreaks)));
             Assert.False(UtilityHelper.IsBase64String("QUI"));
             Assert.False(UtilityHelper.IsBase64String("Q!I="));
+            Assert.False(UtilityHelper.IsBase64String("Q==="));
 
             Assert.Equal("Grüße", UtilityHelper.GetStringFromBase64(UtilityHelper.GetBase64FromString("Grüße")));
 

@@ -66,6 +66,12 @@ namespace Velrovik.Tests
             Assert.True(back.IsError);
             Assert.Equal(700, back.ErrorCode);
             Assert.Equal("Auftrag noch nicht fertig.", back.ErrorMsg);
+
+            // XML-RPC's other name for int, as a server may write its fault code
+            back = new xrResponseDeserializer().Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<methodResponse><fault><value><struct><member><name>faultCode</name><value><i4>700</i4></value></member>"
+                + "<member><name>faultString</name><value><string>nicht fertig</string></value></member></struct></value></fault></methodResponse>")), Encoding.UTF8);
+            Assert.Equal(700, back.ErrorCode);
         }
 
         private static xrResponse RoundTrip(xrResponse response)

@@ -778,11 +778,8 @@ namespace Velrovik.Utility
             int Z = ((5 * Year) / 4) - H - 10;
             int SZ = (((11 * G) + 20 + I - H) % 30);
 
-            // These adjustments to SZ, post and PZ belong to the calculation and must stay in this
-            // order. Changing any one of them shifts the result for some years.
-            if (SZ == 24) SZ += 1;
-
-            if ((SZ == 25) && (G > 11))
+            // SZ is raised once, when it is 24, or 25 with G > 11.
+            if ((SZ == 24) || ((SZ == 25) && (G > 11)))
                 SZ += 1;
 
             int post = 44 - SZ;
@@ -1232,7 +1229,7 @@ namespace Velrovik.Utility
             // The length must be a multiple of 4. The padding allowed at the end is '=' characters
             // only, for example "QUJD" or "QUI=".
             return (base64String.Length % 4 == 0)
-            && Regex.IsMatch(base64String, @"^[a-zA-Z0-9\+/]*={0,3}$", RegexOptions.None);
+            && Regex.IsMatch(base64String, @"^[a-zA-Z0-9\+/]*={0,2}$", RegexOptions.None);
         }
 
         #region String Extentions

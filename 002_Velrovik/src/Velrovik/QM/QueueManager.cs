@@ -20,13 +20,13 @@ namespace Velrovik.QM
             stopwatch = new Stopwatch();
         }
         /// <summary>
-        /// Port is parsed with Convert.ToInt16, so a non-numeric value or one above 32767 throws
-        /// here rather than at connect time.
+        /// Port is parsed with Convert.ToInt32, so a non-numeric value throws here rather than at
+        /// connect time.
         /// </summary>
         public QueueManager(string Address, string Port, string Username, string Password)
         {
             _Address = Address;
-            _Port = System.Convert.ToInt16(Port);
+            _Port = System.Convert.ToInt32(Port);
             _Username = Username;
             _Password = Password;
             stopwatch = new Stopwatch();

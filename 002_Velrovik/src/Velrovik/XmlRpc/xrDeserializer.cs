@@ -122,6 +122,7 @@ namespace Velrovik.XmlRpc
                             break;
 
                         case INT:
+                        case INT_ALT:
                             _Value = new xrValue();
                             // Parses with the current culture. Unparsable or out-of-range text
                             // becomes 0.
