@@ -27,6 +27,12 @@ namespace Velrovik.Tests
         public IGreeting Greeting { get; set; }
     }
 
+    public class MissingImportHost
+    {
+        [Import("nicht.vorhanden")]
+        public object Missing { get; set; }
+    }
+
     public class ContainerTests
     {
         /// <summary>
@@ -37,6 +43,8 @@ namespace Velrovik.Tests
         {
             public string[] Initialize()
             {
+                // a part whose import nothing exports does not stop later parts being composed
+                Container.Instance.Initialize(new MissingImportHost());
                 var host = new GreetingHost();
                 Container.Instance.Initialize(host);
                 return new[]

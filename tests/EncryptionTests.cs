@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using Velrovik.Utility.Cryptography;
 using Xunit;
 
@@ -39,6 +38,25 @@ namespace Velrovik.Tests
                 Assert.Equal(temp.Combine("daten.bin.enc"), encrypted);
                 Assert.True(decryption.DecryptFile(encrypted, ref decrypted));
                 Assert.Equal(bytes, File.ReadAllBytes(temp.Combine("daten.bin.dec")));
+
+                // a relative name without a folder is decrypted into the current folder
+                string folder = Environment.CurrentDirectory;
+                try
+                {
+                    Environment.CurrentDirectory = temp.Path;
+                    decrypted = null;
+                    Assert.True(decryption.DecryptFile("daten.bin.enc", ref decrypted));
+                    Assert.Equal("daten.bin.dec", decrypted);
+                }
+                finally { Environment.CurrentDirectory = folder; }
+
+                // another key: no result and no partly written file
+                var wrong = new AES_ManagedEncryption(256, "Falsch", "Salz-Wert", 1000, iv);
+                decrypted = temp.Combine("falsch.bin");
+                Assert.False(wrong.DecryptFile(encrypted, ref decrypted));
+                Assert.False(File.Exists(decrypted));
+                Assert.True(encryption.Encrypt(bytes, out cipher));
+                Assert.False(wrong.Decrypt(cipher, out size, out back));
             }
         }
 
@@ -50,10 +68,8 @@ namespace Velrovik.Tests
             Assert.True(new RijndaelManagedEncryption("Passwort", "Salz-Wert").Decrypt(cipher, out text));
             Assert.Equal(Text, text);
 
-            text = null;
-            try { new RijndaelManagedEncryption("Falsch", "Salz-Wert").Decrypt(cipher, out text); }
-            catch (CryptographicException) { }
-            Assert.NotEqual(Text, text);
+            Assert.False(new RijndaelManagedEncryption("Falsch", "Salz-Wert").Decrypt(cipher, out text));
+            Assert.Equal(string.Empty, text);
         }
 
         [Fact]

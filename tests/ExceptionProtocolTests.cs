@@ -22,6 +22,9 @@ namespace Velrovik.Tests
             Assert.StartsWith("Exception detail -> aussen", lines[0]);
             Assert.StartsWith("Exception detail -> innen", lines[1]);
             Assert.Contains("Key: Schlüssel\n\tValue: Wert", lines[1]);
+
+            // without a subscriber nobody is told, and nothing fails
+            new ExceptionProtocol(new Exception("aussen", inner)).Read();
         }
     }
 }

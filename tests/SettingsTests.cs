@@ -40,6 +40,15 @@ namespace Velrovik.Tests
         }
 
         [Fact]
+        public void NewContainer_ReadsNothing_AndDeletesNothing()
+        {
+            var settings = new SettingContainer();
+            Assert.Null(Get(settings, "Oben"));
+            settings.DeleteItem("Oben");
+            Assert.Null(settings.SettingsText);
+        }
+
+        [Fact]
         public void TypeXML_IsKeptAsCData_AndSaveThenLoadGivesItBack()
         {
             using (var temp = new TempFolder())

@@ -63,6 +63,14 @@ namespace Velrovik.Tests
                 Assert.True(UtilityHelper.GetFileFromBytes(bytes, temp.Combine("a.bin")));
                 Assert.True(UtilityHelper.GetFileFromBase64String(UtilityHelper.GetBase64FromFile(temp.Combine("a.bin")), temp.Combine("b.bin")));
                 Assert.Equal(bytes, File.ReadAllBytes(temp.Combine("b.bin")));
+
+                // a file that another holds open for reading can be read
+                using (File.Open(temp.Combine("a.bin"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                    Assert.Equal(UtilityHelper.GetBase64FromBytes(bytes), UtilityHelper.GetBase64FromFile(temp.Combine("a.bin")));
+
+                // a string that is not Base64 leaves the existing file as it was
+                Assert.ThrowsAny<Exception>(() => UtilityHelper.GetFileFromBase64String("kein Base64!", temp.Combine("b.bin")));
+                Assert.Equal(bytes, File.ReadAllBytes(temp.Combine("b.bin")));
             }
 
             using (var bitmap = new Bitmap(3, 2))

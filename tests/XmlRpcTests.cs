@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Velrovik.XmlRpc;
 using Xunit;
 
@@ -42,15 +44,26 @@ namespace Velrovik.Tests
             var request = new xrRequest { MethodName = "Licensing.RegisterClient" };
             request.Parameter.AddItem(Sample());
             request.Parameter.AddItem("zweiter");
+            var withNull = new xrStruct();
+            withNull.AddItem("Leer", (xrValue)null);
+            request.Parameter.AddItem(withNull);
 
+            // written under a culture whose time separator is not ':'
             var stream = new MemoryStream();
-            new xrRequestSerializer().Serialize(request, stream, Encoding.UTF8);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE") { DateTimeFormat = { TimeSeparator = "." } };
+                new xrRequestSerializer().Serialize(request, stream, Encoding.UTF8);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             xrRequest back = new xrRequestDeserializer().Deserialize(new MemoryStream(stream.ToArray()), Encoding.UTF8);
 
             Assert.Equal("Licensing.RegisterClient", back.MethodName);
-            Assert.Equal(2, back.Parameter.Count);
+            Assert.Equal(3, back.Parameter.Count);
             AssertSample(back.Parameter.GetItem(0));
             Assert.Equal("zweiter", back.Parameter.GetItem(1).AsString);
+            Assert.True(back.Parameter.GetItem(2).AsStruct.GetItem("Leer").IsNull);
         }
 
         [Fact]
@@ -72,6 +85,11 @@ namespace Velrovik.Tests
                 "<methodResponse><fault><value><struct><member><name>faultCode</name><value><i4>700</i4></value></member>"
                 + "<member><name>faultString</name><value><string>nicht fertig</string></value></member></struct></value></fault></methodResponse>")), Encoding.UTF8);
             Assert.Equal(700, back.ErrorCode);
+
+            // a value without a type element is a string
+            back = new xrResponseDeserializer().Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<methodResponse><params><param><value>Klartext</value></param></params></methodResponse>")), Encoding.UTF8);
+            Assert.Equal("Klartext", back.Parameter.GetItem(0).AsString);
         }
 
         private static xrResponse RoundTrip(xrResponse response)

@@ -572,10 +572,11 @@ namespace Velrovik.Utility
 
                 try
                 {
-                    // FileShare.None together with ReadWrite asks for sole access. Any other open
-                    // handle, including a read-only one, makes the open fail, and the file then
-                    // counts as locked. The handle is closed again at once.
-                    using (stream = File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    // FileShare.None asks for sole access. Any other open handle, including a
+                    // read-only one, makes the open fail, and the file then counts as locked. Read
+                    // access is enough for that, so a read-only file can be checked too. The
+                    // handle is closed again at once.
+                    using (stream = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.None))
                     { }
                 }
                 catch (IOException)
@@ -969,7 +970,7 @@ namespace Velrovik.Utility
                 byte[] bytes;
                 // The whole file is read into memory at once, so the file size is limited by what
                 // fits in a single byte array.
-                using (Stream stream = new FileStream(filename, FileMode.Open))
+                using (Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     bytes = new byte[stream.Length];
                     stream.Read(bytes, 0, bytes.Length);
@@ -996,11 +997,11 @@ namespace Velrovik.Utility
             {
                 if (!string.IsNullOrEmpty(base64string) && !string.IsNullOrEmpty(filename))
                 {
-                    // The existing file is deleted before the string is decoded. If decoding then
-                    // fails, the old file is already gone.
-                    if (File.Exists(filename)) File.Delete(filename);
-
+                    // The string is decoded before the existing file is deleted, so a string that
+                    // is not Base64 leaves the old file as it was.
                     byte[] bytes = Convert.FromBase64String(base64string);
+
+                    if (File.Exists(filename)) File.Delete(filename);
 
                     // CreateNew throws if the file exists again by the time it is opened.
                     using (Stream stream = new FileStream(filename, FileMode.CreateNew))
@@ -1198,6 +1199,7 @@ namespace Velrovik.Utility
                 using (MemoryStream ms = new MemoryStream())
                 {
                     ms.Write(encodedDataAsBytes, 0, encodedDataAsBytes.Length);
+                    ms.Position = 0;
 
                     using (var img = Image.FromStream(ms))
                     {

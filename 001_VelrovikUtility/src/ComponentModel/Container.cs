@@ -339,7 +339,6 @@ namespace Velrovik.Utility.ComponentModel
                     // starting a nested composition on the same container.
                     this.IsComposing = true;
                     AttributedModelServices.ComposeParts(this.compositionContainer, composePart);
-                    this.IsComposing = false;
 
                     OnLogMessage("... initial Compose finished");
                 }
@@ -348,6 +347,10 @@ namespace Velrovik.Utility.ComponentModel
                     // Composition errors are written to the console and swallowed, so Initialize
                     // returns normally even when imports stay unsatisfied.
                     Console.WriteLine(string.Format("Exception in Container: {0}", ce.Message));
+                }
+                finally
+                {
+                    this.IsComposing = false;
                 }
             }
         }
@@ -472,7 +475,8 @@ namespace Velrovik.Utility.ComponentModel
                                    DirectoryCatalog item2 = (DirectoryCatalog)item;
                                    // Each loaded file becomes an element named after its file name
                                    // without the folder, for example Plugins.dll gives
-                                   // <Plugins.dll/>.
+                                   // <Plugins.dll/>; characters not allowed in an XML name are
+                                   // encoded, for example "1 a.dll" gives <_x0031__x0020_a.dll/>.
                                    subitem =
                                        new XElement("DirectoryCatalog",
                                             new XAttribute("path", item2.Path),
@@ -480,7 +484,7 @@ namespace Velrovik.Utility.ComponentModel
                                             new XAttribute("searchpattern", item2.SearchPattern),
                                             from fname in
                                                 (from f in item2.LoadedFiles select Path.GetFileName(f))
-                                            select new XElement(fname));
+                                            select new XElement(XmlConvert.EncodeLocalName(fname)));
                                }
                                else if (item is AggregateCatalog)
                                {

@@ -56,6 +56,7 @@ namespace Velrovik.Utility.Compression
         {
             string fileNameToExtract = string.Empty;
             string outFolder = string.Empty;
+            bool isComplete = true;
             try
             {
                 if(createFolder(outputfolder))
@@ -101,11 +102,18 @@ namespace Velrovik.Utility.Compression
                                     modFileInfo.LastWriteTime = theEntry.DateTime; 
                                 }
                             }                            
+                            else
+                            {
+                                // The entry's folder cannot be created, so the entry is missing
+                                // and the extraction is not complete.
+                                this.OnRaiseZipMessageEvent(string.Format("Skipping entry <{0}>: its folder cannot be created.", theEntry.Name));
+                                isComplete = false;
+                            }
                         }
                         // Reached on every branch, so skipped entries still advance the loop.
                         theEntry = this.m_ZipInput.GetNextEntry();                        
                     }                   
-                    return true;
+                    return isComplete;
                 }
                 return false;                
             }

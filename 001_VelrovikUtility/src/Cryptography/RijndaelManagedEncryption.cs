@@ -277,6 +277,11 @@ namespace Velrovik.Utility.Cryptography
             {
                 bReturn = false;
             }
+            catch (CryptographicException /*ce*/)
+            {
+                //another key or damaged cipher
+                bReturn = false;
+            }
 
             return bReturn;
         }
@@ -341,6 +346,11 @@ namespace Velrovik.Utility.Cryptography
             {
                 bReturn = false;
             }
+            catch (CryptographicException /*ce*/)
+            {
+                //another key or damaged cipher
+                bReturn = false;
+            }
 
             return bReturn;
         }
@@ -366,8 +376,8 @@ namespace Velrovik.Utility.Cryptography
                     {
                         //remove the ".enc" encription root dir is the current dir in this app
                         //so only filename fotr creation!
-                        outputFilename = String.Format("{1}\\{0}.dec", Path.GetFileNameWithoutExtension(inputCipherFilename),
-                            Path.GetDirectoryName(inputCipherFilename));
+                        outputFilename = Path.Combine(Path.GetDirectoryName(inputCipherFilename),
+                            String.Format("{0}.dec", Path.GetFileNameWithoutExtension(inputCipherFilename)));
                     }
                     else
                     {
@@ -408,6 +418,12 @@ namespace Velrovik.Utility.Cryptography
                 }
                 catch (ArgumentException /*ae*/)
                 {
+                    bReturn = false;
+                }
+                catch (CryptographicException /*ce*/)
+                {
+                    //another key or damaged file: leave no partly decrypted file behind
+                    File.Delete(outputFilename);
                     bReturn = false;
                 }
             }

@@ -49,7 +49,7 @@ namespace Velrovik.Utility.ExceptionBase
             else
             {
                 //no exception was specified
-                ExceptionMessage(string.Format("no exception specified for the protocol"));
+                ExceptionMessage?.Invoke(string.Format("no exception specified for the protocol"));
             }
         }
 
@@ -78,7 +78,7 @@ namespace Velrovik.Utility.ExceptionBase
                 }
 
                 //hand the description over to the subscribers
-                ExceptionMessage(exceptionDescription);
+                ExceptionMessage?.Invoke(exceptionDescription);
 
                 //inner exception will always inlcude the 'outher' exception
                 if (ex.InnerException != null)

@@ -129,8 +129,8 @@ namespace Velrovik.Utility.Setting
             value = string.Empty;
             valueType = enumSettingValueType.TypeNone;
             // Unlike SetValue, reads do not call checkSettings, so on a container that was never
-            // written settingsDoc is null and this line throws.
-            XElement item = this.findItem(this.settingsDoc.Element(cRootNode), name);
+            // written settingsDoc is null and nothing is found.
+            XElement item = this.findItem(this.settingsDoc?.Element(cRootNode), name);
             if (item != null)
             {
                 // The type tag is stored as the enum's unsigned number, for example "1", and
@@ -273,8 +273,8 @@ namespace Velrovik.Utility.Setting
 
         public void DeleteItem(string name)
         {
-            // Like GetValue, this throws when no document has been created yet.
-            XElement item = this.findItem(this.settingsDoc.Element(cRootNode), name);
+            // Like GetValue, this finds nothing when no document has been created yet.
+            XElement item = this.findItem(this.settingsDoc?.Element(cRootNode), name);
             if (item != null)
             {
                 item.Remove();

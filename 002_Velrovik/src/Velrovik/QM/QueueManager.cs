@@ -146,25 +146,27 @@ namespace Velrovik.QM
             bool done = false;
             bool retry = true;
             // pollen bis das Ergebnis am bereit liegt
-            while (!done)
+            // done and retry are written by the response callback on another thread, so the loop
+            // reads them with Volatile.Read.
+            while (!System.Threading.Volatile.Read(ref done))
             {
-                // Elapsed.Seconds is the seconds component, not the total, so it wraps after each
-                // minute; for example at 1:02 it reads 2 and the wait drops back to 500 ms.
-                if (stopwatch.Elapsed.Seconds >= 1 && stopwatch.Elapsed.Seconds < 2)
+                // Elapsed.TotalSeconds counts the whole time, so after a minute the wait stays at
+                // 1000 ms.
+                if (stopwatch.Elapsed.TotalSeconds >= 1 && stopwatch.Elapsed.TotalSeconds < 2)
                 {
                     System.Threading.Thread.Sleep(300);
                 }
-                else if (stopwatch.Elapsed.Seconds >= 2 && stopwatch.Elapsed.Seconds < 5)
+                else if (stopwatch.Elapsed.TotalSeconds >= 2 && stopwatch.Elapsed.TotalSeconds < 5)
                 {
                     System.Threading.Thread.Sleep(500);
                 }
-                else if (stopwatch.Elapsed.Seconds >= 5)
+                else if (stopwatch.Elapsed.TotalSeconds >= 5)
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
                 // A new request goes out only after the previous callback set retry again, so at
                 // most one GetJobResult is outstanding at a time.
-                if (retry)
+                if (System.Threading.Volatile.Read(ref retry))
                 {
                     retry = false;
                     var ec = aTicket;

@@ -47,7 +47,7 @@ namespace Velrovik.XmlRpc
                     switch (aReader.Name)
                     {
                         // Resetting here makes a value element with no type element end up as a
-                        // null-flagged empty string.
+                        // string of its text, or as a null-flagged empty string when it has none.
                         case VALUE:
                             _Value = null;
                             _Text = null;
@@ -155,9 +155,10 @@ namespace Velrovik.XmlRpc
                         case VALUE:
                             if (_Value == null)
                             {
+                                // XML-RPC reads plain text without a type element as a string.
                                 _Value = new xrValue();
-                                _Value.AsString = string.Empty;
-                                _Value.IsNull = true;
+                                _Value.AsString = _Text ?? string.Empty;
+                                _Value.IsNull = _Text == null;
                             }
 
                             // Inside a struct the value is attached at the member end instead.

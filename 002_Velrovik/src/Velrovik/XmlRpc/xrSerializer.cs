@@ -54,7 +54,9 @@ namespace Velrovik.XmlRpc
                     break;
 
                 case xrDataType.dtDateTime:
-                    aWriter.WriteElementString(DATETIME, aValue.AsDateTime.ToString(ISO_DATETIME));
+                    // Invariant culture keeps the ':' of the pattern, whatever the current culture's
+                    // time separator is, matching the invariant parse in xrDeserializer.
+                    aWriter.WriteElementString(DATETIME, aValue.AsDateTime.ToString(ISO_DATETIME, CultureInfo.InvariantCulture));
                     break;
 
                 case xrDataType.dtFloat:

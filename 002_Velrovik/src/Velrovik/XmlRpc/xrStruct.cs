@@ -91,11 +91,12 @@ namespace Velrovik.XmlRpc
         }
 
         /// <summary>
-        /// Stores aValue itself, and a null value is accepted.
+        /// Stores aValue itself. A null value is accepted and stored as an empty, null-flagged
+        /// value, so reading the member's type never meets null.
         /// </summary>
         public void AddItem(string aKey, xrValue aValue)
         {
-            _KeyList.Add(aKey, aValue);
+            _KeyList.Add(aKey, aValue ?? new xrValue { IsNull = true });
         }
 
         public xrValue AddItem(string aKey, string aValue)
