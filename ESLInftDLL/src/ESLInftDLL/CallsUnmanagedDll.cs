@@ -27,19 +27,19 @@ namespace ESLInftDLL
             {
                 // XDocument.Parse throws on null or malformed input rather than returning null, so
                 // such input lands in the catch and returns 0 with error code -1.
-                var xParamsStr = XDocument.Parse(aInputXml);
-                if (xParamsStr == null)
+                var xRequest = XDocument.Parse(aInputXml);
+                if (xRequest == null)
                 {
                     aOutputXml = Return_Error_XmlStr(-2, "Input Xml misssing");
                     return requestParamFault;
                 }
-                if (xParamsStr.Root == null)
+                if (xRequest.Root == null)
                 {
                     aOutputXml = Return_Error_XmlStr(-3, "Root misssing");
                     return requestParamFault;
                 }
 
-                var xFunc = xParamsStr.Root.Attribute("function");
+                var xFunc = xRequest.Root.Attribute("function");
                 if (xFunc == null || string.IsNullOrWhiteSpace(xFunc.Value))
                 {
                     aOutputXml = Return_Error_XmlStr(-4, "Attribute 'function' misssing");
@@ -47,7 +47,7 @@ namespace ESLInftDLL
                 }
 
                 // A "params" element is required even though none of the handlers read it.
-                var xParams = xParamsStr.Root.Element("params");
+                var xParams = xRequest.Root.Element("params");
                 if (xParams == null)
                 {
                     aOutputXml = Return_Error_XmlStr(-5, "Element 'params' misssing");
@@ -139,7 +139,7 @@ namespace ESLInftDLL
                 errormessage = "";
 
                 return new XDocument(new XElement("result",
-                    new XAttribute("status", (int)0)));
+                    new XAttribute("status", 0)));
             }
 
             return null;
@@ -154,7 +154,7 @@ namespace ESLInftDLL
                 errormessage = "";
 
                 return new XDocument(new XElement("result",
-                    new XAttribute("status", (int)0)));
+                    new XAttribute("status", 0)));
             }
             return null;
         }
@@ -172,7 +172,7 @@ namespace ESLInftDLL
                 // On success hint stays the empty string set by ReadLicenseset, so the attribute
                 // is written as hint="".
                 return new XDocument(new XElement("result",
-                    new XAttribute("status", (int)0),
+                    new XAttribute("status", 0),
                     new XAttribute("hint", hint),
                     new XElement("lic_data", lic_data)));
             }

@@ -65,9 +65,9 @@ namespace Velrovik.QM
             req.Parameter.AddItem(_Username);
             req.Parameter.AddItem(_Password);
 
-            var _Client = new XmlRpcClient(_Address, _Port);
-            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
-            _Client.Execute(req,
+            var client = new XmlRpcClient(_Address, _Port);
+            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
+            client.Execute(req,
                     response =>
                     {
                         ResultGetToken result = new ResultGetToken();
@@ -115,9 +115,9 @@ namespace Velrovik.QM
                         exec_result.IsError = false;
                         using (System.IO.Stream ms = new System.IO.MemoryStream(result.Data))
                         {
-                            xrResponseDeserializer _ResponseDeserializer = new xrResponseDeserializer();
-                            xrResponse _RawResponse = _ResponseDeserializer.Deserialize(ms, System.Text.Encoding.GetEncoding("UTF-8"));
-                            byte[] response = _RawResponse.Parameter.GetItem(0).AsByteArray;
+                            xrResponseDeserializer responseDeserializer = new xrResponseDeserializer();
+                            xrResponse rawResponse = responseDeserializer.Deserialize(ms, System.Text.Encoding.GetEncoding("UTF-8"));
+                            byte[] response = rawResponse.Parameter.GetItem(0).AsByteArray;
                             exec_result.Data = XDocument.Load(
                                 new System.IO.StringReader(System.Text.Encoding.UTF8.GetString(response, 0, response.Length)));
 
@@ -169,7 +169,6 @@ namespace Velrovik.QM
                 if (System.Threading.Volatile.Read(ref retry))
                 {
                     retry = false;
-                    var ec = aTicket;
 
                     // The callback is built once and reused for every poll; it captures done and
                     // retry by reference.
@@ -206,7 +205,7 @@ namespace Velrovik.QM
                             }
                         };
                     }
-                    GetJobResult(ec, callback);
+                    GetJobResult(aTicket, callback);
                 }
             }
         }
@@ -228,9 +227,9 @@ namespace Velrovik.QM
             req.Parameter.AddItem(aParameter);
 
 
-            var _Client = new XmlRpcClient (_Address, _Port );
-            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
-            _Client.Execute(req, 
+            var client = new XmlRpcClient (_Address, _Port );
+            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
+            client.Execute(req, 
                     response => 
                     {
                         var result = new ResultCreateJob();
@@ -277,9 +276,9 @@ namespace Velrovik.QM
             parms.AddItem("Ticket", aTicket);
             req.Parameter.AddItem(options);
             req.Parameter.AddItem(parms);
-            var _Client = new XmlRpcClient (_Address, _Port );
-            if (_RequestTimeout > 0) _Client.RequestTimeout = _RequestTimeout;
-            _Client.Execute(req, 
+            var client = new XmlRpcClient (_Address, _Port );
+            if (_RequestTimeout > 0) client.RequestTimeout = _RequestTimeout;
+            client.Execute(req, 
                     response => 
                     {
                         var result = new ResultGetJobResult();

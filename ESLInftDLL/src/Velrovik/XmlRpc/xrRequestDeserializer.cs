@@ -11,7 +11,7 @@ namespace Velrovik.XmlRpc
     {
         public xrRequest Deserialize(Stream aStream, Encoding aEncoding)
         {
-            xrRequest lRequest = new Velrovik.XmlRpc.xrRequest();
+            xrRequest lRequest = new xrRequest();
 
             // Disposing the StreamReader also closes aStream. aEncoding decides the decoding
             // unless a byte order mark says otherwise.

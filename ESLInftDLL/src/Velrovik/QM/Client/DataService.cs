@@ -48,7 +48,7 @@ namespace Velrovik.QM.Client
         {
 
             string result = "";
-            Task<IGetResult> p = Getresult(aInputMethodName, aInputXML);
+            Task<IGetResult> p = GetResult(aInputMethodName, aInputXML);
             p.Wait();
 
             if (!p.Result.IsError)
@@ -67,7 +67,7 @@ namespace Velrovik.QM.Client
         {
             string result = "";
 
-            Task<IGetResult> p = Getresult(aInputMethodName, aInputXML);
+            Task<IGetResult> p = GetResult(aInputMethodName, aInputXML);
             p.Wait();
 
             if (!p.Result.IsError)
@@ -88,7 +88,7 @@ namespace Velrovik.QM.Client
         }
 
 
-        private Task<IGetResult> Getresult(string aInputMethodName, string aInputXML)
+        private Task<IGetResult> GetResult(string aInputMethodName, string aInputXML)
         {
             XDocument xml;
 
