@@ -4,7 +4,7 @@ namespace Velrovik.Utility.Compression
 {
 
 	/// <summary>
-	/// Klasse, die im ZipHelperEvent Ã¼bertragen wird und ausschlieÃlich den Infotext in der Form "Schritt X - Prozee Y ..." enthÃ¤lt.
+	/// Klasse, die im ZipHelperEvent übertragen wird und ausschließlich den Infotext in der Form "Schritt X - Prozee Y ..." enthält.
 	/// </summary>
 	public class SharpZipHelperEventArgs : EventArgs {
 

@@ -1,7 +1,7 @@
 namespace Velrovik.Utility.Setting
 {
     /// <summary>
-    /// Ãbergebener Werttyp im Datensatz
+    /// Übergebener Werttyp im Datensatz
     /// </summary>
     public enum enumSettingValueType
     {
