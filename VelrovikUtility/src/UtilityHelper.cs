@@ -216,14 +216,14 @@ namespace Velrovik.Utility
                     // below and returns an empty string.
                     var rk = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
                     var rkSub = rk.OpenSubKey(@"Software\Microsoft\Windows NT\Currentversion");
-                    var registerdOwner = (string)rkSub.GetValue("RegisteredOwner");
+                    var registeredOwner = (string)rkSub.GetValue("RegisteredOwner");
 
-                    if (string.IsNullOrEmpty(registerdOwner))
+                    if (string.IsNullOrEmpty(registeredOwner))
                     {
-                        registerdOwner = string.Empty;
+                        registeredOwner = string.Empty;
                     }
 
-                    return registerdOwner;
+                    return registeredOwner;
                 }
                 catch
                 {
@@ -244,14 +244,14 @@ namespace Velrovik.Utility
                     // The Windows Registry Key Editot
                     var rk = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
                     var rkSub = rk.OpenSubKey(@"Software\Microsoft\Windows NT\Currentversion");
-                    var registedOrganization = (string)rkSub.GetValue("RegisteredOrganization");
+                    var registeredOrganization = (string)rkSub.GetValue("RegisteredOrganization");
 
-                    if (string.IsNullOrEmpty(registedOrganization))
+                    if (string.IsNullOrEmpty(registeredOrganization))
                     {
-                        registedOrganization = string.Empty;
+                        registeredOrganization = string.Empty;
                     }
 
-                    return registedOrganization;
+                    return registeredOrganization;
                 }
                 catch (Exception)
                 {
@@ -268,8 +268,8 @@ namespace Velrovik.Utility
         public static bool UserIsRunningAsAdmin()
         {
             // application currently running as the administrator or an nom standard user? 
-            WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-            return pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+            WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            return principal.IsInRole(WindowsBuiltInRole.Administrator);
         }
 
         /// <summary>
@@ -411,12 +411,12 @@ namespace Velrovik.Utility
         public static string GetSafeFilenameByBase(string file)
         {
             // If the file does not exist, the input is returned unchanged.
-            string saveFilename = file;
+            string safeFilename = file;
 
             if (!string.IsNullOrEmpty(file)
             && File.Exists(file))
             {
-                string extention = Path.GetExtension(file);
+                string extension = Path.GetExtension(file);
                 string name = Path.GetFileNameWithoutExtension(file);
                 string path = Path.GetDirectoryName(file);
 
@@ -428,13 +428,13 @@ namespace Velrovik.Utility
                         // The format puts the counter before the extension, so "test.exe" becomes
                         // "test-1.exe", then "test-2.exe" and so on. The first name not present on
                         // disk is returned.
-                        saveFilename = Path.Combine(path, string.Format("{0}-{2}{1}", name, extention, counter));
+                        safeFilename = Path.Combine(path, string.Format("{0}-{2}{1}", name, extension, counter));
                         counter++;
-                    } while (File.Exists(saveFilename));
+                    } while (File.Exists(safeFilename));
                 }
             }
 
-            return saveFilename;
+            return safeFilename;
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace Velrovik.Utility
         /// <returns></returns>
         public static string GetSafeDirectorynameByBase(string path)
         {
-            string saveDirname = path;
+            string safeDirname = path;
 
             if (!string.IsNullOrEmpty(path) 
                 && Directory.Exists(path))
@@ -461,12 +461,12 @@ namespace Velrovik.Utility
                 {
                     // The first free name in "b-1", "b-2" and so on is used. The folder is not
                     // created here.
-                    saveDirname = Path.Combine(pathOnly, string.Format("{0}-{1}", name, counter));
+                    safeDirname = Path.Combine(pathOnly, string.Format("{0}-{1}", name, counter));
                     counter++;
-                } while (Directory.Exists(saveDirname));
+                } while (Directory.Exists(safeDirname));
             }
 
-            return saveDirname;
+            return safeDirname;
         }
 
         /// <summary>
@@ -847,7 +847,7 @@ namespace Velrovik.Utility
             // quarter start. For 15 Jan 2024 this is 31 Dec 2023, which gives 1 Oct 2023 and
             // crosses the year boundary.
             var tempDate = GetQuarterStartingDate(date);
-            var tempDate2 = tempDate.AddDays(-1); ;
+            var tempDate2 = tempDate.AddDays(-1);
             return GetQuarterStartingDate(tempDate2);
         }
 

@@ -69,29 +69,29 @@ namespace Velrovik.Utility
             //recursive calling of the Method doMergeElements() itself
             XElement child;
 
-            int num1 = 0;
-            int num2 = 0;
-            while (num1 < child1nodes.Length && num2 < child2nodes.Length)
+            int index1 = 0;
+            int index2 = 0;
+            while (index1 < child1nodes.Length && index2 < child2nodes.Length)
             {
                 child = null;
-                int comparisonResult = xNameComparer.Compare(child1nodes[num1].Name, child2nodes[num2].Name);
+                int comparisonResult = xNameComparer.Compare(child1nodes[index1].Name, child2nodes[index2].Name);
                 if (comparisonResult < 0)
                 {
-                    child = child1nodes[num1];
-                    num1++;
+                    child = child1nodes[index1];
+                    index1++;
                 }
                 else
                 {
                     if (comparisonResult > 0)
                     {
-                        child = child2nodes[num2];
-                        num2++;
+                        child = child2nodes[index2];
+                        index2++;
                     }
                     else
                     {
-                        child = doMergeElements(child1nodes[num1], child2nodes[num2]);
-                        num1++;
-                        num2++;
+                        child = doMergeElements(child1nodes[index1], child2nodes[index2]);
+                        index1++;
+                        index2++;
                     }
                 }
                 //add node to List of XNodes
@@ -99,15 +99,15 @@ namespace Velrovik.Utility
             }
 
             //fill the rest of the child-Nodes up on the XNode-List
-            while (num1 < child1nodes.Length)
+            while (index1 < child1nodes.Length)
             {
-                childNodes.Add(child1nodes[num1]);
-                num1++;
+                childNodes.Add(child1nodes[index1]);
+                index1++;
             }
-            while (num2 < child2nodes.Length)
+            while (index2 < child2nodes.Length)
             {
-                childNodes.Add(child2nodes[num2]);
-                num2++;
+                childNodes.Add(child2nodes[index2]);
+                index2++;
             }
 
             //if both elements hasnt any childs, check wheter they have values.

@@ -72,7 +72,7 @@ namespace Velrovik.Utility.ComponentModel
         {
             get
             {
-                XElement info = getInfo(this.mainCatalog, this.Ident.ToString());
+                XElement info = getInfo(this.mainCatalog, this.Ident);
                 // getInfo yields null before Initialize or when building the XML failed, and the
                 // fixed text is returned in that case.
                 return info != null ? info.ToString() : "Keine Info!";
@@ -87,7 +87,7 @@ namespace Velrovik.Utility.ComponentModel
         {
              get
             {
-                return getInfo(this.mainCatalog, this.Ident.ToString());
+                return getInfo(this.mainCatalog, this.Ident);
             }
         }
 
@@ -133,13 +133,13 @@ namespace Velrovik.Utility.ComponentModel
                                 {
                                     using (XmlReader data = XmlReader.Create(readerData))
                                     {
-                                        XslCompiledTransform transz = new XslCompiledTransform();
-                                        transz.Load(xsldata);
+                                        XslCompiledTransform transform = new XslCompiledTransform();
+                                        transform.Load(xsldata);
                                         // XmlWriter.Create creates the file or overwrites an
                                         // existing one.
                                         using (XmlWriter transformation = XmlWriter.Create(htmlfile))
                                         {
-                                            transz.Transform(data, transformation);
+                                            transform.Transform(data, transformation);
                                         }
                                     }
                                 }
@@ -523,12 +523,12 @@ namespace Velrovik.Utility.ComponentModel
         /// <param name="aggregateCatalog">aggregatecatalog to retrieve the information</param>
         /// <param name="info">string that gets the information</param>
         /// <returns>information as string</returns>
-        string getInfoFromAggregateCatalog(string info, AggregateCatalog catatlog)
+        string getInfoFromAggregateCatalog(string info, AggregateCatalog catalog)
         {
             // Text is appended to info and the extended string is returned. A nested aggregate
             // adds a header with its catalog count, then its entries after a ">" line, and closes
             // with a "<" line.
-            foreach (ComposablePartCatalog item in catatlog.Catalogs)
+            foreach (ComposablePartCatalog item in catalog.Catalogs)
             {
                 if (item is DirectoryCatalog)
                 {

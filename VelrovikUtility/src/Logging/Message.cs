@@ -289,16 +289,16 @@ namespace Velrovik.Utility.Logging
                     // on disk.
                     using (StringReader reader = new StringReader(Resources.MessageXSLT))
                         using (StringReader data = new StringReader(XML.ToString()))
-                            using (XmlReader reader2 = XmlReader.Create(reader))
-                                using (XmlReader data2 = XmlReader.Create(data))
+                            using (XmlReader xsltReader = XmlReader.Create(reader))
+                                using (XmlReader dataReader = XmlReader.Create(data))
                                 {
                                     XslCompiledTransform xt = new XslCompiledTransform();
-                                    xt.Load(reader2);
+                                    xt.Load(xsltReader);
                                     // XmlWriter.Create with a path overwrites an existing file of
                                     // that name.
                                     using (XmlWriter w = XmlWriter.Create(file))
                                     {
-                                        xt.Transform(data2, w);
+                                        xt.Transform(dataReader, w);
                                     }
                                 }
                 }
@@ -319,14 +319,14 @@ namespace Velrovik.Utility.Logging
                     file = checkHTMLFile(file);
                     using (StringReader reader = new StringReader(Resources.MessageXSLT))
                         using (StringReader data = new StringReader(new XElement(messageNodeName, getList(category).Select(m => m.XML)).ToString()))
-                            using (XmlReader reader2 = XmlReader.Create(reader))
-                                using (XmlReader data2 = XmlReader.Create(data))
+                            using (XmlReader xsltReader = XmlReader.Create(reader))
+                                using (XmlReader dataReader = XmlReader.Create(data))
                                 {
                                     XslCompiledTransform xt = new XslCompiledTransform();
-                                    xt.Load(reader2);
+                                    xt.Load(xsltReader);
                                     using (XmlWriter w = XmlWriter.Create(file))
                                     {
-                                        xt.Transform(data2, w);
+                                        xt.Transform(dataReader, w);
                                     }
                                 }
                         

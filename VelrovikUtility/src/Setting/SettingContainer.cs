@@ -426,11 +426,11 @@ namespace Velrovik.Utility.Setting
                         from c in baseElement.Elements(cItemNode)
                         select new
                         {
-                            nameAttribe = c,
+                            element = c,
                             name = c.Attribute(cNameAtt).Value
                         } into i
                         where i.name.Equals(itemName, StringComparison.CurrentCultureIgnoreCase)
-                        select i.nameAttribe;
+                        select i.element;
 
                     // Exactly one match is required; duplicate names, possible in loaded text,
                     // make the item unreachable here, and Count plus First runs the query twice.
@@ -459,11 +459,11 @@ namespace Velrovik.Utility.Setting
                         from c in this.settingsDoc.Element(cRootNode).Elements(cThemeNode)
                         select new
                         {
-                            nameAttribe = c,
+                            element = c,
                             tname = c.Attribute(cNameAtt).Value
                         } into i
                         where i.tname.Equals(themeName, StringComparison.CurrentCultureIgnoreCase)
-                        select i.nameAttribe;
+                        select i.element;
                     if (query.Count<XElement>() == 1)
                     {
                         return query.First<XElement>();
@@ -488,11 +488,11 @@ namespace Velrovik.Utility.Setting
                         from c in baseElement.Elements(cThemeNode)
                         select new
                         {
-                            nameAttribe = c,
+                            element = c,
                             tname = c.Attribute(cNameAtt).Value
                         } into i
                         where i.tname.Equals(themeName, StringComparison.CurrentCultureIgnoreCase)
-                        select i.nameAttribe;
+                        select i.element;
                     if (query.Count<XElement>() == 1)
                     {
                         return query.First<XElement>();
@@ -518,11 +518,11 @@ namespace Velrovik.Utility.Setting
                         from c in this.settingsDoc.Element(cRootNode).Elements(cChapterNode)
                         select new
                         {
-                            nameAttribe = c,
+                            element = c,
                             tname = c.Attribute(cNameAtt).Value
                         } into i
                         where i.tname.Equals(chapterName, StringComparison.CurrentCultureIgnoreCase)
-                        select i.nameAttribe;
+                        select i.element;
                     if (query.Count<XElement>() == 1)
                     {
                         return query.First<XElement>();
