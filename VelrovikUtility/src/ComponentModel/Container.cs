@@ -472,31 +472,31 @@ namespace Velrovik.Utility.ComponentModel
                                XElement subitem = null;
                                if (item is DirectoryCatalog)
                                {
-                                   DirectoryCatalog item2 = (DirectoryCatalog)item;
+                                   DirectoryCatalog directoryItem = (DirectoryCatalog)item;
                                    // Each loaded file becomes an element named after its file name
                                    // without the folder, for example Plugins.dll gives
                                    // <Plugins.dll/>; characters not allowed in an XML name are
                                    // encoded, for example "1 a.dll" gives <_x0031__x0020_a.dll/>.
                                    subitem =
                                        new XElement("DirectoryCatalog",
-                                            new XAttribute("path", item2.Path),
-                                            new XAttribute("fullpath", item2.FullPath),
-                                            new XAttribute("searchpattern", item2.SearchPattern),
+                                            new XAttribute("path", directoryItem.Path),
+                                            new XAttribute("fullpath", directoryItem.FullPath),
+                                            new XAttribute("searchpattern", directoryItem.SearchPattern),
                                             from fname in
-                                                (from f in item2.LoadedFiles select Path.GetFileName(f))
+                                                (from f in directoryItem.LoadedFiles select Path.GetFileName(f))
                                             select new XElement(XmlConvert.EncodeLocalName(fname)));
                                }
                                else if (item is AggregateCatalog)
                                {
-                                   AggregateCatalog item2 = (AggregateCatalog)item;
+                                   AggregateCatalog aggregateItem = (AggregateCatalog)item;
                                    // Recursion makes the XML nest exactly as deep as the aggregate
                                    // catalogs do.
-                                   subitem = getXmlInfoFromAggregateCatalog(item2);
+                                   subitem = getXmlInfoFromAggregateCatalog(aggregateItem);
                                }
                                else if (item is AssemblyCatalog)
                                {
-                                   AssemblyCatalog item2 = (AssemblyCatalog)item;
-                                   subitem = new XElement("AssemblyCatalog", new XAttribute("name", item2.Assembly.FullName));
+                                   AssemblyCatalog assemblyItem = (AssemblyCatalog)item;
+                                   subitem = new XElement("AssemblyCatalog", new XAttribute("name", assemblyItem.Assembly.FullName));
                                }
                                else if (item is TypeCatalog)
                                {
@@ -532,11 +532,11 @@ namespace Velrovik.Utility.ComponentModel
             {
                 if (item is DirectoryCatalog)
                 {
-                    DirectoryCatalog item2 = (DirectoryCatalog)item;
+                    DirectoryCatalog directoryItem = (DirectoryCatalog)item;
                     info += "\n DirectoryCatalog with loaded files:";
                     // For example, one directory catalog that loaded a.dll adds "\n
                     // DirectoryCatalog with loaded files:\n\ta.dll".
-                    foreach (string fname in from f in item2.LoadedFiles select Path.GetFileName(f))
+                    foreach (string fname in from f in directoryItem.LoadedFiles select Path.GetFileName(f))
                     {
 
                         info += string.Format("\n\t{0}", fname);
@@ -544,18 +544,18 @@ namespace Velrovik.Utility.ComponentModel
                 }
                 else if (item is AggregateCatalog)
                 {
-                    AggregateCatalog item2 = (AggregateCatalog)item;
+                    AggregateCatalog aggregateItem = (AggregateCatalog)item;
 
-                    info += string.Format("\n\n AggregateCatalog with {0} catalog(s):\n >", item2.Catalogs.Count());
+                    info += string.Format("\n\n AggregateCatalog with {0} catalog(s):\n >", aggregateItem.Catalogs.Count());
 
-                    info = getInfoFromAggregateCatalog(info, item2);
+                    info = getInfoFromAggregateCatalog(info, aggregateItem);
 
                     info += "\n <";
                 }
                 else if (item is AssemblyCatalog)
                 {
-                    AssemblyCatalog item2 = (AssemblyCatalog)item;
-                    info += string.Format("\n AssemblyCatalog: {0}", item2.Assembly.FullName);
+                    AssemblyCatalog assemblyItem = (AssemblyCatalog)item;
+                    info += string.Format("\n AssemblyCatalog: {0}", assemblyItem.Assembly.FullName);
                 }
                 else if (item is TypeCatalog)
                 {
